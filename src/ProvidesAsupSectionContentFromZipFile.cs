@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Core.ModelSupport.Generation;
 using Ionic.Zip;
 using GaldaLor.Synergy.Asup.Fetch.Properties;
 using GaldaLor.Synergy.BootStrap;

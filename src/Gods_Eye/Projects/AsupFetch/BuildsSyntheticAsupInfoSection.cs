@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
-using GaldaLor.Synergy.Core.FoundationSupport;
 
 namespace GaldaLor.Synergy.Asup.Fetch
 {
@@ -38,7 +37,7 @@ namespace GaldaLor.Synergy.Asup.Fetch
             Dictionary<string, string> found_values = new Dictionary<string, string>();
             using (StringReader sysConfigReader = new StringReader(sysConfigAContent))
             {
-                int n_values = expressions.Keys.Count;
+                int n_values = expressions.Values.SelectMany(keys => keys).Distinct().Count();
                 while (found_values.Count < n_values)
                 {
                     string rawLine = sysConfigReader.ReadLine();
