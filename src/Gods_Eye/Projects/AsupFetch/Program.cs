@@ -24,14 +24,13 @@ namespace GaldaLor.Synergy.Asup.Fetch
             details.UserName = args[1];
             details.Password = args[2];
 
-            ProvidesAsupSectionContentFromStorageSystem provider = new ProvidesAsupSectionContentFromStorageSystem(details);
-
             LoadsAsupSectionsViaProvidersAndReportsProgress loader = new LoadsAsupSectionsViaProvidersAndReportsProgress();
             loader.ProgressReported += (sender, e) => Console.Write("===== {0} =====\n{1}\n", e.RecentlyLoadedSection.Section, e.RecentlyLoadedSection.Content);
-            loader.AddConfiguredProvider(provider);
 
             try
             {
+                ProvidesAsupSectionContentFromStorageSystem provider = new ProvidesAsupSectionContentFromStorageSystem(details);
+                loader.AddConfiguredProvider(provider);
                 loader.Load(null);
             }
             catch (CommandRunnerException e)
