@@ -27,7 +27,7 @@ namespace GaldaLor.Synergy.Asup.Fetch
       currentSectionName = null;
       currentSectionContent = new StringBuilder();
 
-      using (var stream = File.Open(filename, FileMode.Open))
+      using (var stream = File.Open(filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
       using (var streamReader = new StreamReader(stream))
       {
         while (!streamReader.EndOfStream)

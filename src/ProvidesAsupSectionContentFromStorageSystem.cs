@@ -17,8 +17,8 @@ namespace GaldaLor.Synergy.Asup.Fetch
       CommandsBySectionTitle = new Dictionary<string, string>();
       CommandsBySectionTitle["AGGR-SHOW_SPACE"] = "aggr show_space";
       CommandsBySectionTitle["AGGR-STATUS"] = "aggr status -v";
-      CommandsBySectionTitle["CIFS-DOMAININFO "] = "cifs domaininfo";
-      CommandsBySectionTitle["CIFS-SHARES"] = @"cifs shares (and also ‘vfiler run * cifs shares’)";
+      CommandsBySectionTitle["CIFS-DOMAININFO"] = "cifs domaininfo";
+      CommandsBySectionTitle["CIFS-SHARES"] = "cifs shares";
       CommandsBySectionTitle["DF"] = "df";
       CommandsBySectionTitle["DF-A"] = "df -A";
       CommandsBySectionTitle["DF-R"] = "df -r";

@@ -40,6 +40,10 @@ namespace GaldaLor.Synergy.Asup.Fetch.Tests
 
             Assert.Equal(new[] { "SYSCONFIG-A", "VOL-STATUS" }, provider.Keys.ToArray());
             Assert.Equal("vol0 online" + Environment.NewLine, provider["VOL-STATUS"]);
+            using (FileStream heldOpen = new FileStream(path, FileMode.Open, FileAccess.Write, FileShare.ReadWrite))
+            {
+                Assert.Equal(provider.Keys, new ProvidesAsupSectionContentFromSingleTextFile(path).Keys);
+            }
         }
 
         [Fact]

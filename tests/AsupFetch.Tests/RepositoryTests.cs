@@ -16,6 +16,7 @@ namespace GaldaLor.Synergy.Asup.Fetch.Tests
                 ProvidesAsupSectionContentFromRepository provider = new ProvidesAsupSectionContentFromRepository("http://localhost:" + port + "/asups/2012103019", "weekly", new DateTime(2012, 10, 30));
 
                 Assert.Equal(new[] { "SYSCONFIG-A", "DF" }, provider.Keys.ToArray());
+                Assert.Equal(new[] { "SYSCONFIG-A", "DF" }, provider.Keys.ToArray());
                 Assert.Equal("df output", provider["DF"]);
             }
         }

@@ -40,6 +40,8 @@ namespace GaldaLor.Synergy.Asup.Fetch.Tests
 
                 Assert.Equal(0, RunMain(output, new StringWriter(), "localhost:" + port, "root", "secret"));
                 Assert.Contains("===== DF =====\n" + File.ReadAllText(Path.Combine("sample", "df.txt")) + "\n", output.ToString());
+                Assert.Contains("===== CIFS-SHARES =====\n" + File.ReadAllText(Path.Combine("sample", "cifs shares.txt")) + "\n", output.ToString());
+                Assert.Contains("===== CIFS-DOMAININFO =====\n", output.ToString());
             }
         }
 
