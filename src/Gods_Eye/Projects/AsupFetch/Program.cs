@@ -11,7 +11,7 @@ namespace GaldaLor.Synergy.Asup.Fetch
             if (args.Length > 2 && args[0].Equals("-t"))
             {
                 details.Transport = args[1].ToUpper();
-                args = args.Skip(2).TakeWhile(s => true).ToArray();
+                args = args.Skip(2).ToArray();
             }
 
             if (args.Length < 3)
