@@ -104,8 +104,7 @@ namespace GaldaLor.Synergy.Asup.Fetch
       {
         command = "system node run -node " + AccessDetails.NodeName + " " + command;
       }
-      var content = CommandRunner.RunCommand(AccessDetails, command);
-      return content;
+      return CommandRunner.RunCommand(AccessDetails, command);
     }
 
     private bool CheckIfSystemIsClusterMode()

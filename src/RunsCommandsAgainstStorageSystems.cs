@@ -80,22 +80,18 @@ namespace GaldaLor.Synergy.Asup.Fetch
         return;
       }
 
-      Action<CommandRunnerExceptionStatus> throwIt 
-              = new Action<CommandRunnerExceptionStatus>(
-        (CommandRunnerExceptionStatus commandExceptionStatus) =>
-          { throw new CommandRunnerException(commandExceptionStatus, ex.InnerException.Message, ex); }     
-        );
+      Action<CommandRunnerExceptionStatus> throwIt =
+        commandExceptionStatus =>
+          { throw new CommandRunnerException(commandExceptionStatus, ex.InnerException.Message, ex); };
 
 
       if (webException.InnerException is SocketException && ((SocketException)webException.InnerException).SocketErrorCode == SocketError.TimedOut)
       { throwIt(CommandRunnerExceptionStatus.TimeOut); }
 
 
-      Action<WebExceptionStatus, CommandRunnerExceptionStatus> checkStatus
-        = new Action<WebExceptionStatus, CommandRunnerExceptionStatus>(
-          ( webExceptionStatus, commandExceptionStatus) =>
-            { if (webException.Status.Equals(webExceptionStatus)) throwIt(commandExceptionStatus);}
-          );
+      Action<WebExceptionStatus, CommandRunnerExceptionStatus> checkStatus =
+        (webExceptionStatus, commandExceptionStatus) =>
+          { if (webException.Status.Equals(webExceptionStatus)) throwIt(commandExceptionStatus); };
 
       checkStatus( WebExceptionStatus.NameResolutionFailure, CommandRunnerExceptionStatus.NameResolutionFailure);
       checkStatus( WebExceptionStatus.Timeout, CommandRunnerExceptionStatus.TimeOut);

@@ -61,8 +61,7 @@ namespace GaldaLor.Synergy.Asup.Fetch
         {
             get
             {
-                string[] filters = DialogFilters;
-                return string.Join("|", filters);
+                return string.Join("|", DialogFilters);
             }
         }
     }

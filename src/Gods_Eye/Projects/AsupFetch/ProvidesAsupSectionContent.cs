@@ -44,7 +44,7 @@ namespace GaldaLor.Synergy.Asup.Fetch
         {
             get
             {
-                AsupMetaData meta_data = new AsupMetaData
+                return new AsupMetaData
                 {
                     Comment = GetDisplayableComment(),
                     GenerationDate = GetGenerationDate(),
@@ -52,7 +52,6 @@ namespace GaldaLor.Synergy.Asup.Fetch
                     ShortIdentifier = GetShortUserFriendlyIdentifier(),
                     SourceNoun = GetProviderNoun(),
                 };
-                return meta_data;
             }
         }
 

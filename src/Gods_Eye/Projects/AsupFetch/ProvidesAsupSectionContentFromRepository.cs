@@ -80,7 +80,7 @@ namespace GaldaLor.Synergy.Asup.Fetch
 
             foreach (var pair in response)
             {
-                this.asupSectionContent[pair.Key.ToString()] = pair.Value.ToString();
+                this.asupSectionContent[pair.Key] = pair.Value.ToString();
             }
         }
     }
