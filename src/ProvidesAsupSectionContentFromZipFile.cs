@@ -112,8 +112,8 @@ namespace GaldaLor.Synergy.Asup.Fetch
 
     void UpdateCacheFor7Zip(Func<string, bool> filter)
     {
-      var libFile = Environment.Is64BitOperatingSystem ? "64-bit" : "32-bit";
-      SevenZipBase.SetLibraryPath(Path.Combine(AssemblyUtil.Instance.GetApplicationDirectory(), libFile, "7z.dll"));
+      var libraryFolder = Environment.Is64BitOperatingSystem ? "64-bit" : "32-bit";
+      SevenZipBase.SetLibraryPath(Path.Combine(AssemblyUtil.Instance.GetApplicationDirectory(), libraryFolder, "7z.dll"));
       using (var zip = new SevenZipExtractor(FileName))
       {
         foreach (var info in zip.ArchiveFileData)

@@ -106,7 +106,7 @@ namespace GaldaLor.Synergy.Asup.Fetch
         {
             Dictionary<string, bool> wantage = DetermineInitialSectionWantage(provider);
             DeterminesWhichAsupSectionsToLoad.ReviseSectionWantageBySectionLoadOptions(filterOptions, wantage);
-            RemoveUnwantedSectionsFromSectionWantageArray(wantage);
+            RemoveUnwantedSectionsFromSectionWantage(wantage);
             return wantage;
         }
 
@@ -120,7 +120,7 @@ namespace GaldaLor.Synergy.Asup.Fetch
             return wantage;
         }
         
-        private static void RemoveUnwantedSectionsFromSectionWantageArray(Dictionary<string, bool> wantage)
+        private static void RemoveUnwantedSectionsFromSectionWantage(Dictionary<string, bool> wantage)
         {
             var unwanted_sections = wantage.Keys.Where(k => wantage[k] == false).ToList();
             foreach (var section in unwanted_sections)
